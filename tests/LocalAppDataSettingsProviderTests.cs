@@ -34,7 +34,6 @@ namespace PrireNor.PM.ApplicationInfo.Tests
         public string Unset
         {
             get { return (string)this["Unset"]; }
-            set { this["Unset"] = value; }
         }
     }
 
