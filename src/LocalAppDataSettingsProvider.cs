@@ -200,8 +200,7 @@ namespace PrireNor.PM.ApplicationInfo
             // Check to see if the node exists, if so then set it's new value
             if (SettingNode != null)
             {
-                // A null SerializedValue throws here, and nothing in this method catches it.
-                SettingNode.InnerText = propVal.SerializedValue.ToString();
+                SettingNode.InnerText = Convert.ToString(propVal.SerializedValue);
             }
             else
             {
@@ -209,7 +208,7 @@ namespace PrireNor.PM.ApplicationInfo
                 {
                     // Store the value as an element of the Settings Node
                     SettingNode = SettingsXML.CreateElement(propVal.Name);
-                    SettingNode.InnerText = propVal.SerializedValue.ToString();
+                    SettingNode.InnerText = Convert.ToString(propVal.SerializedValue);
                     SettingsXML.SelectSingleNode(SETTINGSROOT).AppendChild(SettingNode);
                 }
                 else
@@ -235,7 +234,7 @@ namespace PrireNor.PM.ApplicationInfo
                     }
 
                     SettingNode = SettingsXML.CreateElement(propVal.Name);
-                    SettingNode.InnerText = propVal.SerializedValue.ToString();
+                    SettingNode.InnerText = Convert.ToString(propVal.SerializedValue);
                     MachineNode.AppendChild(SettingNode);
                 }
             }

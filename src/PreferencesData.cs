@@ -163,7 +163,6 @@ namespace PrireNor.PM.ApplicationInfo
                 _config = ConfigurationManager.OpenMappedExeConfiguration(_fileMap, ConfigurationUserLevel.None);
 
                 _config.AppSettings.Settings[SKIP_UPDATE_KEY].Value = value.ToString();
-                _config.SectionGroups.Clear();
                 // Full mode writes every property of the saved sections, not only the modified
                 // ones.
                 _config.Save(ConfigurationSaveMode.Full);

@@ -83,5 +83,28 @@ namespace PrireNor.PM.ApplicationInfo.Tests
         {
             Assert.False(PreferencesData.SkipUpdate);
         }
+
+        [Fact]
+        public void SkipUpdateSetterKeepsTheOtherSectionsOfTheModelerConfig()
+        {
+            string file = Path.Combine(Path.GetDirectoryName(typeof(PreferencesData).Assembly.Location),
+                "PrireNorProcessModeler.exe.config");
+            string shipped = File.ReadAllText(file);
+            string group = "<sectionGroup name=\"modeler\"><section name=\"options\" " +
+                "type=\"System.Configuration.AppSettingsSection, System.Configuration\" /></sectionGroup>";
+            File.WriteAllText(file, shipped.Replace("<appSettings>", "<configSections>" + group +
+                "</configSections><modeler><options><add key=\"Theme\" value=\"Dark\" /></options></modeler><appSettings>"));
+            try
+            {
+                PreferencesData.SkipUpdate = true;
+
+                Assert.True(PreferencesData.SkipUpdate);
+                Assert.Contains("<add key=\"Theme\" value=\"Dark\" />", File.ReadAllText(file));
+            }
+            finally
+            {
+                File.WriteAllText(file, shipped);
+            }
+        }
     }
 }
